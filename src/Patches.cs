@@ -394,12 +394,16 @@ namespace Obeliskial_Content
 					}
 				}
 			}
-			// Skips a cytokinesis card on top of the deck when the NPC lacks jank, so it is only
-			// drawn through the forced path above. The check runs before npcIndex is range-checked
-			// and assumes the deck is non-empty, which the earlier early return guarantees.
+			// Discards a cytokinesis card on top of the deck when the NPC lacks jank, so it is only
+			// drawn through the forced path above; if it was the last card, nothing is drawn. The
+			// check runs before npcIndex is range-checked and assumes the deck is non-empty, which
+			// the earlier early return guarantees.
 			if (NPCDeck[npcIndex][0].Contains("mccytokinesis2") && npcIndex >= 0 && array.Length > npcIndex && array[npcIndex] != null && !array[npcIndex].HasEffect("jank"))
 			{
+				NPCDeckDiscard[npcIndex].Add(NPCDeck[npcIndex][0]);
 				NPCDeck[npcIndex].RemoveAt(0);
+				if (NPCDeck[npcIndex].Count <= 0)
+					return false;
 			}
 			string text = NPCDeck[npcIndex][0];
 			NPCDeck[npcIndex].RemoveAt(0);

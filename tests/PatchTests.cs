@@ -290,11 +290,16 @@ public class PatchTests
 	}
 
 	[Fact]
-	public void WithoutJankACytokinesisOnTopIsSkipped()
+	public void WithoutJankACytokinesisOnTopIsDiscardedAndALoneOneDrawsNothing()
 	{
 		Pile("NPCDeck")[0].AddRange(new[] { "mccytokinesis2", "hex" });
 		match.GetCardFromDeckToHandNPC(0);
 		Assert.Equal(new[] { "hex" }, Pile("NPCHand")[0]);
 		Assert.Empty(Pile("NPCDeck")[0]);
+		Assert.Equal(new[] { "mccytokinesis2" }, Pile("NPCDeckDiscard")[0]);
+		Pile("NPCDeck")[0].Add("mccytokinesis2");
+		match.GetCardFromDeckToHandNPC(0);
+		Assert.Equal(new[] { "hex" }, Pile("NPCHand")[0]);
+		Assert.Equal(new[] { "mccytokinesis2", "mccytokinesis2" }, Pile("NPCDeckDiscard")[0]);
 	}
 }
