@@ -69,21 +69,21 @@ namespace Obeliskial_Content
 			}
 			if (cardItem != null && Content.medsExtendedEnchantments.ContainsKey(cardItem.Id))
 			{
-				CardData sact = Content.medsExtendedEnchantments[cardItem.Id];
+				CardData enchantment = Content.medsExtendedEnchantments[cardItem.Id];
 				// A unit summoned by an enchantment that also kills its bearer needs combat held
 				// open. Otherwise the bearer's death could end the fight before the summon
 				// arrives. medsAwaitingKill lets medsCreateNPC wait until the bearer is gone,
 				// which frees its slot.
-				if (sact.SelfKillHiddenSeconds > 0f && sact.SummonUnit != null)
+				if (enchantment.SelfKillHiddenSeconds > 0f && enchantment.SummonUnit != null)
 				{
 					// This flag is cleared when any NPC is created, or when the player resigns.
 					Content.medsDoNotLetCombatFinish = true;
 					Content.medsAwaitingKill = character.Id;
 				}
-				if (sact.SelfKillHiddenSeconds > 0f)
-					MatchManager.Instance.StartCoroutine(medsSelfKill(character, sact.SelfKillHiddenSeconds));
-				if (sact.SummonUnit != null)
-					MatchManager.Instance.StartCoroutine(medsCreateNPC(sact));
+				if (enchantment.SelfKillHiddenSeconds > 0f)
+					MatchManager.Instance.StartCoroutine(medsSelfKill(character, enchantment.SelfKillHiddenSeconds));
+				if (enchantment.SummonUnit != null)
+					MatchManager.Instance.StartCoroutine(medsCreateNPC(enchantment));
 			}
 		}
         [HarmonyPostfix, HarmonyPatch(typeof(AtOManager), "GlobalAuraCurseModificationByTraitsAndItems")]
@@ -132,9 +132,9 @@ namespace Obeliskial_Content
 					theCardToUse = _cardVertical.cardData.UpgradedFrom;
 				foreach (Obeliskial_Essentials.PrestigeDeck pdck in Content.medsPrestigeDecks.Values)
 				{
-					foreach (string i in pdck.Traits)
+					foreach (string trait in pdck.Traits)
 					{
-						if (AtOManager.Instance.GetHero(__instance.heroIndex).HaveTrait(i))
+						if (AtOManager.Instance.GetHero(__instance.heroIndex).HaveTrait(trait))
 						{
 							if (pdck.Cards.ToArray().Contains(theCardToUse))
 								isInDeck = true;
@@ -289,12 +289,12 @@ namespace Obeliskial_Content
 			if (_cardActive.SelfKillHiddenSeconds > 0f)
 				while (Content.medsAwaitingKill != "")
 					yield return Globals.Instance.WaitForSeconds(0.1f);
-			int _drawLoopCurrent = _cardActive.SummonUnitNum;
+			int unitCount = _cardActive.SummonUnitNum;
 			// A SummonUnitNum of 0 means three units, for example 0 -> 3 CreateNPC calls spaced
 			// 0.1 s apart.
-			if (_drawLoopCurrent == 0)
-				_drawLoopCurrent = 3;
-			for (int cardsNum = 0; cardsNum < _drawLoopCurrent; cardsNum++)
+			if (unitCount == 0)
+				unitCount = 3;
+			for (int unitNum = 0; unitNum < unitCount; unitNum++)
 			{
 				// CreateNPC is private, so it is called by reflection. The -1 is passed as its
 				// third argument.
@@ -349,19 +349,19 @@ namespace Obeliskial_Content
 			}
 			if (NPCHand[npcIndex] == null)
 				NPCHand[npcIndex] = new List<string>();
-			NPC[] array = __instance.GetTeamNPC();
+			NPC[] teamNPC = __instance.GetTeamNPC();
 			string target_type = "";
 			string target_card = "";
 			// An NPC with the jank effect gets the first cytokinesis variant it owns, checked in
 			// the order 2, 2a, 2b, pulled straight from its deck into its hand, instead of the top
 			// card.
-			if (npcIndex >= 0 && array.Length > npcIndex && array[npcIndex] != null && array[npcIndex].HasEffect("jank"))
+			if (npcIndex >= 0 && teamNPC.Length > npcIndex && teamNPC[npcIndex] != null && teamNPC[npcIndex].HasEffect("jank"))
 			{
-				if (array[npcIndex].Cards.Contains("mccytokinesis2"))
+				if (teamNPC[npcIndex].Cards.Contains("mccytokinesis2"))
 					target_type = "mccytokinesis2";
-				else if (array[npcIndex].Cards.Contains("mccytokinesis2a"))
+				else if (teamNPC[npcIndex].Cards.Contains("mccytokinesis2a"))
 					target_type = "mccytokinesis2a";
-				else if (array[npcIndex].Cards.Contains("mccytokinesis2b"))
+				else if (teamNPC[npcIndex].Cards.Contains("mccytokinesis2b"))
 					target_type = "mccytokinesis2b";
 				if (target_type != "")
 				{
@@ -398,17 +398,17 @@ namespace Obeliskial_Content
 			// drawn through the forced path above; if it was the last card, nothing is drawn. The
 			// check runs before npcIndex is range-checked and assumes the deck is non-empty, which
 			// the earlier early return guarantees.
-			if (NPCDeck[npcIndex][0].Contains("mccytokinesis2") && npcIndex >= 0 && array.Length > npcIndex && array[npcIndex] != null && !array[npcIndex].HasEffect("jank"))
+			if (NPCDeck[npcIndex][0].Contains("mccytokinesis2") && npcIndex >= 0 && teamNPC.Length > npcIndex && teamNPC[npcIndex] != null && !teamNPC[npcIndex].HasEffect("jank"))
 			{
 				NPCDeckDiscard[npcIndex].Add(NPCDeck[npcIndex][0]);
 				NPCDeck[npcIndex].RemoveAt(0);
 				if (NPCDeck[npcIndex].Count <= 0)
 					return false;
 			}
-			string text = NPCDeck[npcIndex][0];
+			string drawnCard = NPCDeck[npcIndex][0];
 			NPCDeck[npcIndex].RemoveAt(0);
-			Content.LogDebug("GetCardFromDeckToHandNPC str: " + text);
-			NPCHand[npcIndex].Add(text);
+			Content.LogDebug("GetCardFromDeckToHandNPC str: " + drawnCard);
+			NPCHand[npcIndex].Add(drawnCard);
 			Traverse.Create(__instance).Field("NPCDeck").SetValue(NPCDeck);
 			Traverse.Create(__instance).Field("NPCDeckDiscard").SetValue(NPCDeckDiscard);
 			Traverse.Create(__instance).Field("NPCHand").SetValue(NPCHand);
