@@ -136,7 +136,7 @@ namespace Obeliskial_Content
 					{
 						if (AtOManager.Instance.GetHero(__instance.heroIndex).HaveTrait(trait))
 						{
-							if (pdck.Cards.ToArray().Contains(theCardToUse))
+							if (pdck.Cards.Contains(theCardToUse))
 								isInDeck = true;
 							// Only the first trait matched in each deck is checked. The other
 							// decks are still scanned, so a card in any matching deck unlocks.
@@ -283,7 +283,7 @@ namespace Obeliskial_Content
 		}
 		public static IEnumerator medsCreateNPC(CardData _cardActive)
 		{
-			Content.Log.LogDebug("START GetAvailableNPCPos: " + MatchManager.Instance.GetNPCAvailablePosition().ToString());
+			Content.LogDebug("START GetAvailableNPCPos: " + MatchManager.Instance.GetNPCAvailablePosition().ToString());
 			// Polls every 0.1 s until KillNPC clears medsAwaitingKill. If the bearer is never
 			// killed through KillNPC, this loop does not end.
 			if (_cardActive.SelfKillHiddenSeconds > 0f)
