@@ -1,5 +1,5 @@
 // The example: plays the mod loader's and the game's part with the stand-ins in stubs/, registers
-// one piece of content per job and runs each job once through the game's patched methods.
+// one piece of content per patched feature and runs each once through the game's patched methods.
 using System;
 using System.Collections.Generic;
 using System.Linq;

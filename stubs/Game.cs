@@ -1,5 +1,5 @@
 // Stand-in for the card game's own classes that Patches.cs patches or calls: its managers, its
-// characters and its data, with the plain game behaviour that the plug-in's jobs rest on. The
+// characters and its data, with the plain game behaviour that the plug-in's patches rest on. The
 // methods that Patches.cs patches are kept from inlining, so that callers reach the patched code
 // as they do in the game's runtime. Also the PrestigeDeck of the plug-in that this one depends on,
 // and the Photon namespace that Patches.cs imports.
