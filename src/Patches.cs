@@ -403,7 +403,11 @@ namespace Obeliskial_Content
 				NPCDeckDiscard[npcIndex].Add(NPCDeck[npcIndex][0]);
 				NPCDeck[npcIndex].RemoveAt(0);
 				if (NPCDeck[npcIndex].Count <= 0)
+				{
+					Traverse.Create(__instance).Field("NPCDeck").SetValue(NPCDeck);
+					Traverse.Create(__instance).Field("NPCDeckDiscard").SetValue(NPCDeckDiscard);
 					return false;
+				}
 			}
 			string drawnCard = NPCDeck[npcIndex][0];
 			NPCDeck[npcIndex].RemoveAt(0);
